@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
 
 namespace K7
 {
@@ -6,6 +9,36 @@ namespace K7
     {
         private static ushort[] UincodeToGb2312Array;
         private static ushort[] Gb2312ToUnicodeArray;
+
+        /// <summary>
+        /// Builds both tables from the framework's GB2312 code page (20936). Codes that it decodes to '?'
+        /// are unassigned and left out. A later code overwrites an earlier one with the same Unicode,
+        /// so U+2225 keeps A1CE, the code that the code page encodes it to.
+        /// </summary>
+        static Gb2312()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            Encoding gb2312 = Encoding.GetEncoding(20936);
+            List<ushort> gb2312ToUnicode = new List<ushort>();
+            SortedDictionary<ushort, ushort> unicodeToGb2312 = new SortedDictionary<ushort, ushort>();
+            for (int row = 0xA1; row <= 0xF7; row++)
+            {
+                for (int cell = 0xA1; cell <= 0xFE; cell++)
+                {
+                    string s = gb2312.GetString(new byte[] { (byte)row, (byte)cell });
+                    if (s.Contains('?'))
+                    {
+                        continue;
+                    }
+                    ushort code = (ushort)((row << 8) | cell);
+                    gb2312ToUnicode.Add(code);
+                    gb2312ToUnicode.Add(s[0]);
+                    unicodeToGb2312[s[0]] = code;
+                }
+            }
+            Gb2312ToUnicodeArray = gb2312ToUnicode.ToArray();
+            UincodeToGb2312Array = unicodeToGb2312.SelectMany(p => new ushort[] { p.Key, p.Value }).ToArray();
+        }
 
      
         /// <summary>

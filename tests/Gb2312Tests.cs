@@ -1,0 +1,44 @@
+using System;
+using System.Text;
+using Xunit;
+
+namespace K7
+{
+    public class Gb2312Tests
+    {
+        private static string ToGb2312(string text)
+        {
+            return BitConverter.ToString(Gb2312.Unicode_to_Gb2312(Encoding.Unicode.GetBytes(text), 0));
+        }
+
+        private static string FromGb2312(params byte[] gb2312)
+        {
+            return BitConverter.ToString(Gb2312.Unicode_to_Gb2312(gb2312, 1));
+        }
+
+        [Fact]
+        public void UnicodeToGb2312()
+        {
+            Assert.Equal("D6-D0-CE-C4-41-42-43-00-00-00", ToGb2312("中文ABC"));
+        }
+
+        [Fact]
+        public void Gb2312ToUnicode()
+        {
+            Assert.Equal("4A-55-41-00", FromGb2312(0xB0, 0xA1, 0x41, 0x00));
+        }
+
+        [Fact]
+        public void CharacterMissingFromGb2312GivesZero()
+        {
+            Assert.Equal("00-00-41-00", ToGb2312("€A"));
+        }
+
+        [Fact]
+        public void SharedUnicodeKeepsTheCodePagesCode()
+        {
+            Assert.Equal("A1-CE", ToGb2312("\u2225"));
+            Assert.Equal("25-22-25-22", FromGb2312(0xA1, 0xAC, 0xA1, 0xCE, 0x00));
+        }
+    }
+}
