@@ -169,7 +169,7 @@ namespace K7
             {
                 if (dir > 0)
                 {      /* GB2312 to Unicode */
-                    li = 0; hi = (Gb2312ToUnicodeArray.Length / 2) - 1;
+                    li = 0; hi = Gb2312ToUnicodeArray.Length / 2;
                     // Makes at most 16 probes. If none matches, n reaches 0 and the result is 0.
                     for (n = 16; n > 0; n--)
                     {
@@ -191,7 +191,7 @@ namespace K7
                 }
                 else
                 {                       /* Unicode to GB2312 */
-                    li = 0; hi = (UincodeToGb2312Array.Length / 2) - 1;
+                    li = 0; hi = UincodeToGb2312Array.Length / 2;
 
                     for (n = 16; n > 0; n--)
                     {

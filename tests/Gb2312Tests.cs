@@ -35,6 +35,15 @@ namespace K7
         }
 
         [Fact]
+        public void FirstAndLastPairsOfBothTables()
+        {
+            Assert.Equal("A1-E8-A3-A4", ToGb2312("\u00A4\uFFE5"));
+            Assert.Equal("A4-00-E5-FF", FromGb2312(0xA1, 0xE8, 0xA3, 0xA4, 0x00));
+            Assert.Equal("A1-A1-F7-FE", ToGb2312("\u3000\u9F44"));
+            Assert.Equal("00-30-44-9F", FromGb2312(0xA1, 0xA1, 0xF7, 0xFE, 0x00));
+        }
+
+        [Fact]
         public void SharedUnicodeKeepsTheCodePagesCode()
         {
             Assert.Equal("A1-CE", ToGb2312("\u2225"));
