@@ -45,21 +45,21 @@ namespace K7
         /// Counts characters, not bytes: a byte of 0x80 or more starts a two-byte GB2312 character.
         /// The input must contain a zero byte, or indexing runs past the end.
         /// </summary>
-        private static ushort gb2312_strlen(byte[] str)
+        private static int gb2312_strlen(byte[] str)
         {
-            ushort cnt = 0, i = 0;
+            int cnt = 0, i = 0;
 
             while (str[i] != 0)
             {
                 if (str[i] >= 0x80)
                 {
                     cnt++;
-                    i = (ushort)(i + 2);
+                    i = i + 2;
                 }
                 else
                 {
                     cnt++;
-                    i = (ushort)(i + 1);
+                    i = i + 1;
                 }
             }
             return cnt;
@@ -68,9 +68,9 @@ namespace K7
         /// <summary>
         /// Counts bytes before the first zero byte.
         /// </summary>
-        private static ushort gb2312_strlen1(byte[] str)
+        private static int gb2312_strlen1(byte[] str)
         {
-            ushort cnt = 0, i = 0;
+            int cnt = 0, i = 0;
 
             while (str[i++] != 0)
             {
@@ -88,8 +88,8 @@ namespace K7
         {
             ushort c;
             ushort ret;
-            ushort cnt1;
-            ushort dst = 0;
+            int cnt1;
+            int dst = 0;
             byte[] pu16DestBuffer = null;
             Int32 i32SrcBufferLen = 0;
 
@@ -136,7 +136,7 @@ namespace K7
                         pu16DestBuffer[dst] = pu16SrcBuffer[cnt1];
                         // Only the low byte is written. The high byte stays zero from array
                         // creation, so 0x41 becomes 41 00.
-                        dst = (ushort)(dst + 2);
+                        dst = dst + 2;
                     }
                     else
                     {                                                  /* Non-ASCII chars */

@@ -20,12 +20,16 @@ namespace K7
         public void UnicodeToGb2312()
         {
             Assert.Equal("D6-D0-CE-C4-41-42-43-00-00-00", ToGb2312("中文ABC"));
+            Assert.EndsWith("D6-D0-41-00", ToGb2312(new string('中', 32768) + "A"));
         }
 
         [Fact]
         public void Gb2312ToUnicode()
         {
             Assert.Equal("4A-55-41-00", FromGb2312(0xB0, 0xA1, 0x41, 0x00));
+            byte[] longText = new byte[65538];
+            Array.Fill(longText, (byte)0x41, 0, 65537);
+            Assert.EndsWith("41-00-41-00", FromGb2312(longText));
         }
 
         [Fact]
