@@ -86,7 +86,6 @@ namespace K7
         /// </summary>
         public static byte[] Unicode_to_Gb2312(byte[] pu16SrcBuffer, byte isunicode)
         {
-            ushort c;
             ushort ret;
             int cnt1;
             int dst = 0;
@@ -99,14 +98,14 @@ namespace K7
                 i32SrcBufferLen = pu16SrcBuffer.Length;
                 // Each two-byte source unit yields one or two bytes, so the source length is
                 // enough. Bytes left unused stay zero.
-                pu16DestBuffer = new byte[(int)(pu16SrcBuffer.Length)];
+                pu16DestBuffer = new byte[pu16SrcBuffer.Length];
             }
             else
             {
                 i32SrcBufferLen = gb2312_strlen1(pu16SrcBuffer);
                 // Two bytes per counted character. For example, "A" followed by one two-byte
                 // character and a zero gives 4 bytes.
-                pu16DestBuffer = new byte[(int)(gb2312_strlen(pu16SrcBuffer) * 2)];
+                pu16DestBuffer = new byte[gb2312_strlen(pu16SrcBuffer) * 2];
             }
 
             dst = 0;
