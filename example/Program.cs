@@ -4,8 +4,8 @@ using System.Text;
 namespace K7
 {
     /// <summary>
-    /// For each text on the command line, prints the GB2312 bytes of job 1, then the text that
-    /// job 2 gives back from those bytes with a zero byte appended.
+    /// For each text on the command line, prints its GB2312 bytes, then the text read back from
+    /// those bytes with a zero byte appended.
     /// </summary>
     internal static class Program
     {
